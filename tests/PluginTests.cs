@@ -20,7 +20,7 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
     public class PluginTests : IDisposable
     {
         private readonly StringWriter output = new StringWriter();
-        private readonly OperationService operations = new OperationService();
+        private readonly OperationService operations = new OperationService { CurrentUser = new User { Name = "Anna" } };
         private readonly ConsoleViewManager view = new ConsoleViewManager();
         private readonly PaymentDataContext context = new PaymentDataContext();
         private readonly PaymentItem payment = new PaymentItem();
@@ -42,7 +42,7 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
 
             order = new Order
             {
-                Waiter = new User { Name = "Anna" },
+                Waiter = operations.CurrentUser,
                 Guests = new IGuest[] { new Guest(), new Guest() },
                 Items = new IOrderItem[]
                 {
@@ -73,10 +73,11 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
         private void Pay() => processor.Pay(payment.Sum, order, payment, Guid.NewGuid(), null, null, operations, null, view, context);
 
         [Fact]
-        public void Start_LogsRefusedLicenceAndShutsDown()
+        public void Start_LogsRefusedLicenceAndShutsDown_ThenDisposes()
         {
             Assert.Contains("WARN  Payment system 'GetTable' is not licensed", output.ToString());
             Assert.Contains("Plug-in shut down: Not inited", output.ToString());
+            new GetTablePlugin().Dispose();
         }
 
         [Fact]

@@ -14,13 +14,13 @@ namespace FrontHost
         // FrontHost.exe WAITER GUESTS CATEGORY/PRODUCT/PRICE/AMOUNT...
         public static void Main(string[] args)
         {
-            var operations = new OperationService();
+            var operations = new OperationService { CurrentUser = new User { Name = args[0] } };
             PluginContext.Log = new ConsoleLog();
             PluginContext.Operations = operations;
 
             var order = new Order
             {
-                Waiter = new User { Name = args[0] },
+                Waiter = operations.CurrentUser,
                 Guests = Enumerable.Range(0, int.Parse(args[1])).Select(i => (IGuest)new Guest()).ToList(),
                 Items = args.Skip(2).Select(item => item.Split('/')).Select(part => (IOrderItem)new OrderProductItem
                 {
@@ -32,7 +32,7 @@ namespace FrontHost
             operations.AddOrder(order);
             Console.WriteLine($"Order of {order.Items.Count} items, full sum {order.FullSum}");
 
-            new GetTablePlugin();
+            var plugin = new GetTablePlugin();
 
             IPaymentProcessor processor = new GetTablePaymentProcessorDeposit();
             var view = new ConsoleViewManager();
@@ -55,6 +55,7 @@ namespace FrontHost
             {
                 Console.WriteLine("Payment failed: " + ex.Message);
             }
+            plugin.Dispose();
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Resto.Front.Api
         IOrder GetOrderById(Guid orderId);
         IOrder TryGetOrderById(Guid orderId);
         void AddNotificationMessage(string message, string source);
-        ICredentials AuthenticateByPin(string pin);
+        ICredentials GetCredentials();
         void ChangePaymentItemSum(decimal sum, decimal processedSum, decimal maxSum, IPaymentItem paymentItem, IOrder order, ICredentials credentials);
         IDisposable RegisterPaymentSystem(IPaymentProcessor paymentProcessor, bool canProcessPaymentsInBackground);
     }

@@ -72,10 +72,17 @@ namespace Resto.Front.Api.Host
 
         public void AddNotificationMessage(string message, string source) => Console.WriteLine($"[{source}] {message}");
 
-        public ICredentials AuthenticateByPin(string pin) => new User { Name = "PIN " + pin };
+        /// <summary>The cashier logged in at this terminal, the only user this stand-in knows.</summary>
+        public User CurrentUser { get; set; }
+
+        public ICredentials GetCredentials() => CurrentUser;
 
         public void ChangePaymentItemSum(decimal sum, decimal processedSum, decimal maxSum, IPaymentItem paymentItem, IOrder order, ICredentials credentials)
-            => ((PaymentItem)paymentItem).Sum = sum;
+        {
+            if (credentials == null || credentials != CurrentUser)
+                throw new UnauthorizedAccessException("Only the logged-in cashier may change a payment's sum");
+            ((PaymentItem)paymentItem).Sum = sum;
+        }
 
         public IDisposable RegisterPaymentSystem(IPaymentProcessor paymentProcessor, bool canProcessPaymentsInBackground)
             => throw new LicenseRestrictionException($"Payment system '{paymentProcessor.PaymentSystemKey}' is not licensed: this stand-in host has no licence to give.");

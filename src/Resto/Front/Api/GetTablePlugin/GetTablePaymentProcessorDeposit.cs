@@ -146,11 +146,12 @@ namespace Resto.Front.Api.GetTablePlugin
                 var contextData = context.GetRollbackData<GetTableContextData>();
                 PluginContext.Log.InfoFormat("Coupon:{0}, Discount:{1}", contextData.coupon, contextData.discount);
 
-                operations.ChangePaymentItemSum(contextData.discount, contextData.discount, contextData.discount, paymentItem, order, operations.AuthenticateByPin("00000000"));
+                operations.ChangePaymentItemSum(contextData.discount, contextData.discount, contextData.discount, paymentItem, order, operations.GetCredentials());
             }
             catch (Exception ex)
             {
                 PluginContext.Log.Info(ex.ToString());
+                throw;
             }
         }
 

@@ -15,9 +15,12 @@ namespace Resto.Front.Api.GetTablePlugin
 	public class GetTablePlugin : IFrontPlugin
 	{
 		private readonly Stack<IDisposable> subscriptions;
+		private static bool uiDispatcherStarted;
 		public void Dispose()
         {
-			ShutdownUiDispatcher();
+			if (uiDispatcherStarted) // только свой диспетчер, и только если он запускался
+				ShutdownUiDispatcher();
+			GetTableMethods.OnLog -= GetTableMethods_OnLog;
 
 			while (subscriptions.Count > 0)
 				subscriptions.Pop().Dispose();
@@ -90,6 +93,7 @@ namespace Resto.Front.Api.GetTablePlugin
 
                 // не отпускаем, пока UI не запустился
                 uiThreadStartedSignal.WaitOne();
+                uiDispatcherStarted = true;
             }
         }
 
