@@ -24,6 +24,7 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
         private readonly ConsoleViewManager view = new ConsoleViewManager();
         private readonly PaymentDataContext context = new PaymentDataContext();
         private readonly PaymentItem payment = new PaymentItem();
+        private readonly GetTablePlugin plugin;
         private readonly GetTablePaymentProcessorDeposit processor;
         private readonly CouponService server;
         private readonly Order order;
@@ -33,7 +34,7 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
             Console.SetOut(output);
             PluginContext.Log = new ConsoleLog();
             PluginContext.Operations = operations;
-            new GetTablePlugin();
+            plugin = new GetTablePlugin();
             processor = new GetTablePaymentProcessorDeposit();
 
             var url = $"http://127.0.0.1:{FreePort()}/";
@@ -77,7 +78,7 @@ namespace Resto.Front.Api.GetTablePlugin.Tests
         {
             Assert.Contains("WARN  Payment system 'GetTable' is not licensed", output.ToString());
             Assert.Contains("Plug-in shut down: Not inited", output.ToString());
-            new GetTablePlugin().Dispose();
+            plugin.Dispose();
         }
 
         [Fact]
