@@ -61,21 +61,21 @@ namespace Resto.Front.Api.GetTablePlugin
         {
             try
             {
-                var o = PluginContext.Operations.GetOrderById(orderId);
+                var order = PluginContext.Operations.GetOrderById(orderId);
 
                 var dialog = (NumberInputDialogResult)viewManager.ShowInputDialog("Введите номер купона", InputDialogTypes.Number);
 
                 var coupon = dialog.Number.ToString();
 
-                var waiterName = o.Waiter?.Name;
+                var waiterName = order.Waiter?.Name;
                 if(waiterName == null) waiterName = "";
-                var openTime = o.OpenTime;
-                var fullSum = o.FullSum;
-                var guestCount = o.Guests.Count;
+                var openTime = order.OpenTime;
+                var fullSum = order.FullSum;
+                var guestCount = order.Guests.Count;
                 List<GetTableCheck> checksArray = new List<GetTableCheck>();
                 Response response;
                 
-                foreach (var item in o.Items.OfType<IOrderProductItem>())
+                foreach (var item in order.Items.OfType<IOrderProductItem>())
                 {
                     var category = item.Product == null ? "" : item.Product.Category == null ? "" : item.Product.Category.Name;
                     var productName = item.Product == null ? "" : item.Product.Name;
