@@ -90,8 +90,7 @@ namespace Resto.Front.Api.GetTablePlugin
                 {
                     PluginContext.Log.InfoFormat("Success. Discount is {0}", response.data.attributes.discount_sum);
                     PluginContext.Operations.AddNotificationMessage(string.Format("Купон {2} найден. Сумма скидки: {0}. Описание: {1}", response.data.attributes.discount_sum, response.data.attributes.description, coupon), paymentSystemName);
-                    var d = response.data.attributes.discount_sum;
-                    context.SetRollbackData(new GetTableContextData { coupon = coupon, discount = d });
+                    context.SetRollbackData(new GetTableContextData { coupon = coupon, discount = response.data.attributes.discount_sum });
                     return;
                 }
 
@@ -106,8 +105,7 @@ namespace Resto.Front.Api.GetTablePlugin
                         {
                             PluginContext.Log.InfoFormat("Success. Discount is {0}", response.data.attributes.discount_sum);
                             PluginContext.Operations.AddNotificationMessage(string.Format("Купон {2} найден. Сумма скидки: {0}. Описание: {1}", response.data.attributes.discount_sum, response.data.attributes.description, coupon), paymentSystemName);
-                            var d = response.data.attributes.discount_sum;
-                            context.SetRollbackData(new GetTableContextData { coupon = coupon, discount = d });
+                            context.SetRollbackData(new GetTableContextData { coupon = coupon, discount = response.data.attributes.discount_sum });
                             return;
                         }
                         else
